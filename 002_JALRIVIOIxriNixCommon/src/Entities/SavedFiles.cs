@@ -1,0 +1,7 @@
+namespace JALRIVIO.IxriNix.Common.Entities
+{
+    public enum SavedFiles
+    {
+        None, State, Activation, ActivationKey
+    }
+}

@@ -1,0 +1,11 @@
+namespace JALRIVIO.IxriNix.Common.Entities
+{
+    public enum Warning
+    {
+        None,
+        ActivateFirstTime,
+        ClosingDuringProcessing,
+        OverwriteImages,
+        ActivateFirstTimeFree
+    }
+}

@@ -1,0 +1,24 @@
+/*
+ * Splash window showing a version label and value; the constructor only builds its XAML-defined
+ * layout and adds no behaviour.
+ */
+namespace JALRIVIO.IxriNix.UI.Views
+{
+    using System.CodeDom.Compiler;
+    using System.Windows;
+    using System.Windows.Controls;
+    using System.Windows.Markup;
+    using System.Windows.Media.Animation;
+
+    /// <summary>
+    /// SpalshView
+    /// </summary>
+    public partial class SpalshView : Window, System.Windows.Markup.IComponentConnector
+    {
+        public SpalshView()
+        {
+            this.InitializeComponent();
+        }
+
+    }
+}

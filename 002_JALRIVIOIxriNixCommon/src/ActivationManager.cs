@@ -59,7 +59,7 @@ namespace JALRIVIO.IxriNix.Common
                     return new ActivationResult("Invalid Validation", "The validation failed", false);
                 }
 
-                RSAParameters rsaKey = _activationProvider.ConvertDataToRsaFormat(_activationKey.Key);
+                RSAParameters rsaKey = (RSAParameters)_activationProvider.ConvertDataToRsaFormat(_activationKey.Key);
 
                 if (!_activationProvider.ValidateSignature(_activationInfo.DataInfoReciept, _activationInfo.SignatureReciept, rsaKey))
                 {
@@ -407,7 +407,7 @@ namespace JALRIVIO.IxriNix.Common
                 {
                     publicKey = reader.ReadToEnd();
 
-                    rsaKey = _activationProvider.ConvertDataToRsaFormat(publicKey);
+                    rsaKey = (RSAParameters)_activationProvider.ConvertDataToRsaFormat(publicKey);
                 }
 
                 if (publicKeyRes != null)

@@ -167,7 +167,7 @@ namespace JALRIVIO.IxriNix.Common
             DateTime midnight = now.AddDays(1).Date;
             TimeSpan ts = midnight - now;
 
-            _refillTimer.Change(ts, ts);
+            _refillTimer.Change(ts, TimeSpan.FromDays(1));
         }
 
         private void ResetDailyLimit()

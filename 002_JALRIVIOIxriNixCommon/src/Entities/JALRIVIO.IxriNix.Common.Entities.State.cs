@@ -58,6 +58,8 @@ namespace JALRIVIO.IxriNix.Common.Entities
             }
             using (var st = File.Open(_statePath, FileMode.Open))
             {
+                // Taken before any read: Mono drops the stream's read buffer when its handle is exposed.
+                IntPtr handle = st.Handle;
                 BinaryReader sr = new BinaryReader(st);
                 _state = new ApplicationState();
                 _state.TotalSpaceSaved = sr.ReadUInt64();
@@ -72,7 +74,7 @@ namespace JALRIVIO.IxriNix.Common.Entities
                 {
                     _state.AcceptedEulaVersion = new Version(sr.ReadString());
                     BY_HANDLE_FILE_INFORMATION info = new BY_HANDLE_FILE_INFORMATION();
-                    GetFileInformationByHandle(st.Handle, out info);
+                    GetFileInformationByHandle(handle, out info);
                     ulong fileIndex = ((ulong)info.FileIndexHigh << 32) + info.FileIndexLow;
                     ulong prevStateFileIndex = sr.ReadUInt64();
                     if (fileIndex != prevStateFileIndex)

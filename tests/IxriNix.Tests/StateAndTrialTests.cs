@@ -19,6 +19,16 @@ namespace JALRIVIO.IxriNix.Tests
             _program = program;
         }
 
+        private void RunAndWait(string folder)
+        {
+            var completed = new ManualResetEvent(false);
+            Action<JALRIVIO.IxriNix.Common.ProcessResult> done = result => completed.Set();
+            _program.Photos.ProcessingCompleted += done;
+            _program.Photos.ProcessPath(new[] { folder });
+            Assert.True(completed.WaitOne(60000));
+            _program.Photos.ProcessingCompleted -= done;
+        }
+
         [Fact]
         public void TheStateSurvivesSaveAndLoad()
         {
@@ -68,22 +78,11 @@ namespace JALRIVIO.IxriNix.Tests
                 Photos.Make(folder, i + ".jpg", 100);
             }
             var before = Directory.GetFiles(folder).ToDictionary(f => f, File.ReadAllBytes);
-            var completed = new ManualResetEvent(false);
             bool limitReached = false;
             Action reached = () => limitReached = true;
-            Action<JALRIVIO.IxriNix.Common.ProcessResult> done = result => completed.Set();
             _program.Activation.DailyLimitReached += reached;
-            _program.Photos.ProcessingCompleted += done;
-            try
-            {
-                _program.Photos.ProcessPath(new[] { folder });
-                Assert.True(completed.WaitOne(60000));
-            }
-            finally
-            {
-                _program.Activation.DailyLimitReached -= reached;
-                _program.Photos.ProcessingCompleted -= done;
-            }
+            RunAndWait(folder);
+            _program.Activation.DailyLimitReached -= reached;
 
             Assert.True(limitReached);
             foreach (var photo in before)
@@ -100,22 +99,11 @@ namespace JALRIVIO.IxriNix.Tests
             Photos.Make(folder, "small.jpg", 5);
             int left = _program.Activation.RemindedDailyLimit;
             Assert.True(left >= 2);
-            var completed = new ManualResetEvent(false);
             int changedTo = -1;
             Action<int> changed = count => changedTo = count;
-            Action<JALRIVIO.IxriNix.Common.ProcessResult> done = result => completed.Set();
             _program.Activation.DailyLimitChanged += changed;
-            _program.Photos.ProcessingCompleted += done;
-            try
-            {
-                _program.Photos.ProcessPath(new[] { folder });
-                Assert.True(completed.WaitOne(60000));
-            }
-            finally
-            {
-                _program.Activation.DailyLimitChanged -= changed;
-                _program.Photos.ProcessingCompleted -= done;
-            }
+            RunAndWait(folder);
+            _program.Activation.DailyLimitChanged -= changed;
 
             Assert.Equal(left - 1, _program.Activation.RemindedDailyLimit);
             Assert.Equal(left - 1, changedTo);

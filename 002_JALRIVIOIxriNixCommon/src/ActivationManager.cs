@@ -249,7 +249,7 @@ namespace JALRIVIO.IxriNix.Common
                     {
                         using (Stream errRecieptStream = response.GetResponseStream())
                         {
-                            LoggerService.Current.LogError(String.Format("Got stream of length: {0}", errRecieptStream.Length));
+                            LoggerService.Current.LogError(String.Format("Got stream of length: {0}", response.ContentLength));
                             List<KeyValuePair<string, string>> errorData = _activationProvider.ParseErrorDataResult(errRecieptStream);
 
                             string errorTitle;

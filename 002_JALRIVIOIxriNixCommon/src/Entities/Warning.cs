@@ -6,6 +6,16 @@ namespace JALRIVIO.IxriNix.Common.Entities
         ActivateFirstTime,
         ClosingDuringProcessing,
         OverwriteImages,
-        ActivateFirstTimeFree
+        ActivateFirstTimeFree,
+        TipForUpgrade,
+        TipForReload,
+
+        // The same warnings under the names their callers use.
+        WarningForOverwriteOriginals = OverwriteImages,
+        GeneralOverwrite = OverwriteImages,
+        WarningNotFinishedOptimizing = ClosingDuringProcessing,
+        Exit = ClosingDuringProcessing,
+        GeneralTip = TipForUpgrade,
+        GeneralTrialTip = TipForReload
     }
 }

@@ -15,7 +15,6 @@ using System.ComponentModel;
 using System.Windows.Input;
 using System.Windows;
 using System.Diagnostics;
-using JALRIVIO.IxriNix.BL;
 using System.Windows.Threading;
 using JALRIVIO.IxriNix.UI.Commands;
 using System.Threading.Tasks;

@@ -41,18 +41,18 @@ namespace JALRIVIO.IxriNix.UI.ProcessStates
             set { _reducedByDisplay = value; OnPropertyChanged("ReducedByDisplay"); }
         }
 
-        internal void Reset()
+        public void Reset()
         {
             ReducedNum = 0;
             SetReduseByDisplay();
         }
 
-        internal void UpdateButtonContent(bool isProcessCompleted)
+        public void UpdateButtonContent(bool isProcessCompleted)
         {
             ButtonContent = isProcessCompleted ? UiStringValues.ButtonChooseContent : UiStringValues.ButtonStopContent;
         }
 
-        internal void UpdateReducedBy(double ratio)
+        public void UpdateReducedBy(double ratio)
         {
             ReducedNum = ratio;
             SetReduseByDisplay();

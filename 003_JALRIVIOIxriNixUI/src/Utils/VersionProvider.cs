@@ -5,7 +5,7 @@ namespace JALRIVIO.IxriNix.UI.Utils
     public static class VersionProvider
     {
         /// <summary>
-        /// The version of the licence text the program ships (Resources/eula.htm); raise it when that text changes.
+        /// The version of the licence text the program ships (eula.htm); raise it when that text changes.
         /// </summary>
         public static readonly Version CurrentEulaVersion = new Version(1, 0, 0, 0);
 

@@ -34,6 +34,8 @@ namespace JALRIVIO.IxriNix.UI.Views
         public MainWindow()
         {
             InitializeComponent();
+            // This window is Application.Current.MainWindow from the Window constructor on, as the view model needs.
+            DataContext = new MainWindowViewModel();
 
             OperatingSystem osVersion = Environment.OSVersion;
             

@@ -18,6 +18,7 @@ namespace JALRIVIO.IxriNix.BL
     public class PhotoManager : JALRIVIO.IxriNix.Common.IPhotoManager
     {
         private const long JpegQuality = 80L;
+        private static readonly ImageCodecInfo JpegCodec = ImageCodecInfo.GetImageEncoders().First(codec => codec.FormatID == ImageFormat.Jpeg.Guid);
 
         private readonly object _sync = new object();
         private readonly Queue<string> _pendingPaths = new Queue<string>();
@@ -221,9 +222,8 @@ namespace JALRIVIO.IxriNix.BL
             using (var result = new MemoryStream())
             using (var parameters = new EncoderParameters(1))
             {
-                ImageCodecInfo jpegCodec = ImageCodecInfo.GetImageEncoders().First(codec => codec.FormatID == ImageFormat.Jpeg.Guid);
                 parameters.Param[0] = new EncoderParameter(Encoder.Quality, JpegQuality);
-                image.Save(result, jpegCodec, parameters);
+                image.Save(result, JpegCodec, parameters);
                 encoded = result.ToArray();
             }
 

@@ -28,15 +28,16 @@ namespace InstallRunnerProc
 
 		private static void KillIxrinix()
 		{
-			try
+			foreach (Process p in Process.GetProcessesByName("IxriNix"))
 			{
-				foreach (Process p in Process.GetProcessesByName("IxriNix"))
+				try
 				{
 					p.Kill();
+					p.WaitForExit();
 				}
-			}
-			catch (Exception)
-			{
+				catch (Exception)
+				{
+				}
 			}
 		}
 	}

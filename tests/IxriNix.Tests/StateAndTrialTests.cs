@@ -52,6 +52,20 @@ namespace JALRIVIO.IxriNix.Tests
         }
 
         [Fact]
+        public void ATruncatedStateFileLoadsAsTheDefaultState()
+        {
+            ApplicationStateManager.CurrentState.TotalSpaceSaved = 5000;
+            ApplicationStateManager.Save();
+            string statePath = FilesInfo.GetFilePath(SavedFiles.State);
+            File.WriteAllBytes(statePath, File.ReadAllBytes(statePath).Take(4).ToArray());
+
+            ApplicationStateManager.Load();
+
+            Assert.Equal(0UL, ApplicationStateManager.CurrentState.TotalSpaceSaved);
+            Assert.Equal(new Version("0.0.0.0"), ApplicationStateManager.CurrentState.AcceptedEulaVersion);
+        }
+
+        [Fact]
         public void AStateFileReplacedByACopyComesBackWithNoFreePhotos()
         {
             ApplicationStateManager.CurrentState.AcceptedEulaVersion = new Version("1.0.0.0");

@@ -62,12 +62,20 @@ namespace JALRIVIO.IxriNix.Common.Entities
                 IntPtr handle = st.Handle;
                 BinaryReader sr = new BinaryReader(st);
                 _state = new ApplicationState();
-                _state.TotalSpaceSaved = sr.ReadUInt64();
-                var warningsCount = sr.ReadInt32();
-                for (int i = 0; i < warningsCount; i++)
+                try
                 {
-                    var warning = sr.ReadInt32();
-                    _state.IgnoreWarnings.Add(warning);
+                    _state.TotalSpaceSaved = sr.ReadUInt64();
+                    var warningsCount = sr.ReadInt32();
+                    for (int i = 0; i < warningsCount; i++)
+                    {
+                        var warning = sr.ReadInt32();
+                        _state.IgnoreWarnings.Add(warning);
+                    }
+                }
+                catch
+                {
+                    _state = ApplicationState.Default;
+                    return;
                 }
 
                 try

@@ -1,3 +1,4 @@
+using System.Reflection;
 using System.Runtime.Serialization;
 using JALRIVIO.IxriNix.Common.Entities;
 using JALRIVIO.IxriNix.UI;
@@ -50,6 +51,33 @@ namespace JALRIVIO.IxriNix.Tests
 
             Assert.Equal("MNO", shortCode.ActivationCodeP4);
             Assert.False(shortCode.IsActivationButtonEnable);
+        }
+
+        [Fact]
+        public void DeleteInTheSecondBlockBeforeAnythingIsTypedMovesFocusToAnEmptyFirstBlock()
+        {
+            var empty = new ActivationViewModel();
+            int focusedBlock = 0;
+            empty.ActiveBlockChanged += (block, caret) => focusedBlock = block;
+
+            empty.HandleDeleteKey(2);
+
+            Assert.Equal(1, focusedBlock);
+            Assert.Equal(string.Empty, empty.ActivationCodeP1);
+        }
+
+        [Fact]
+        public void ThePreflightCountShowsZeroAgainAfterAReset()
+        {
+            var preflight = (PreFlightState)FormatterServices.GetUninitializedObject(typeof(PreFlightState));
+            string shown = null;
+            preflight.PropertyChanged += (sender, args) => shown = preflight.Pending;
+
+            typeof(PreFlightState).GetMethod("IncrementPendingResult", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(preflight, null);
+            Assert.Equal("0000001", shown);
+            typeof(PreFlightState).GetMethod("Reset", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(preflight, null);
+
+            Assert.Equal("0000000", shown);
         }
 
         [Theory]

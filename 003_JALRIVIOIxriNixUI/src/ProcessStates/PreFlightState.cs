@@ -61,7 +61,7 @@ namespace JALRIVIO.IxriNix.UI.ProcessStates
         {
             // After this, the next increment shows "0000001".
             _pending = 0;
-            _pendingDisplay = "0000000";
+            Pending = "0000000";
         }
 
         private void SetPendingDisplay()

@@ -205,7 +205,7 @@ namespace JALRIVIO.IxriNix.UI.ViewModels
 
             if (blockId == 2)
             {
-                var val = ActivationCodeP1;
+                var val = ActivationCodeP1 ?? string.Empty;
                 if (val.Length > 1)
                 {
                     val = val.Remove(val.Length - 1);
@@ -218,7 +218,7 @@ namespace JALRIVIO.IxriNix.UI.ViewModels
 
             if (blockId == 3)
             {
-                var val = ActivationCodeP2;
+                var val = ActivationCodeP2 ?? string.Empty;
                 if (val.Length > 1)
                 {
                     val = val.Remove(val.Length - 1);
@@ -231,7 +231,7 @@ namespace JALRIVIO.IxriNix.UI.ViewModels
 
             if (blockId == 4)
             {
-                var val = ActivationCodeP3;
+                var val = ActivationCodeP3 ?? string.Empty;
                 if (val.Length > 1)
                 {
                     val = val.Remove(val.Length - 1);

@@ -71,7 +71,8 @@ namespace JALRIVIO.IxriNix.UI
             _isErrorReported = true;
 
             // Blocks the crashing thread until the prompt task finishes, so the log write and
-            // process kill happen only after the user answers.
+            // process kill happen only after the user answers. The event is set when the task ends
+            // after either answer, even when reading the log or sending the report throws.
             AutoResetEvent waiter = new AutoResetEvent(false);
 
             Task.Factory.StartNew(() =>
@@ -87,10 +88,7 @@ namespace JALRIVIO.IxriNix.UI
 
                                               ReportProvider.CreateReport(exception, VersionProvider.CurrentVersion.ToString(), lastLogLines);
                                           }
-                                          // Called after either answer, so WaitOne returns whether
-                                          // the user chose Yes or No.
-                                          waiter.Set();
-                                      });
+                                      }).ContinueWith(prompt => waiter.Set());
 
             waiter.WaitOne();
 

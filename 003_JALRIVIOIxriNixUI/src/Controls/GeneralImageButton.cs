@@ -64,6 +64,8 @@ namespace JALRIVIO.IxriNix.UI.Controls
     /// </summary>
     protected override void OnMouseMove(MouseEventArgs e)
     {
+      // The base button releases its pressed state when a held pointer leaves it.
+      base.OnMouseMove(e);
       Point clickLocation = e.GetPosition(this);
       BitmapSource bitmapSource = ImageMask;
       if (!IsMouseOnImage(clickLocation, bitmapSource))

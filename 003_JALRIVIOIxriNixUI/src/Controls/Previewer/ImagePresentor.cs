@@ -35,10 +35,15 @@ namespace JALRIVIO.IxriNix.UI.Controls.Previewer
             {
                 // The override is on Timeline itself, so every timeline in the application without
                 // its own setting asks for 60 frames per second.
-                Timeline.DesiredFrameRateProperty.OverrideMetadata(typeof(Timeline), new FrameworkPropertyMetadata
-                                                                                             {
-                                                                                                 DefaultValue = 60
-                                                                                             });
+                // Metadata can be overridden once per type, so only the first presentor sets it.
+                if (!_isFrameRateSet)
+                {
+                    Timeline.DesiredFrameRateProperty.OverrideMetadata(typeof(Timeline), new FrameworkPropertyMetadata
+                                                                                                 {
+                                                                                                     DefaultValue = 60
+                                                                                                 });
+                    _isFrameRateSet = true;
+                }
 
                 // Tilt in degrees; the frames alternate between tilted one way, upright and tilted
                 // the other way.
@@ -100,6 +105,7 @@ namespace JALRIVIO.IxriNix.UI.Controls.Previewer
         /// images meanwhile.
         /// </summary>
         private bool _isAnimating = false;
+        private static bool _isFrameRateSet = false;
         
         /// <summary>
         /// Always holds exactly the four frames: head is the oldest image, tail the newest,
@@ -177,16 +183,17 @@ namespace JALRIVIO.IxriNix.UI.Controls.Previewer
         #endregion //BlankImage
 
         /// <summary>
-        /// Reuses the oldest frame for the new image. An image assigned while a slide runs is
-        /// dropped, not queued.
+        /// Reuses the oldest frame for the new image. An image assigned while a slide runs, or a
+        /// cleared image, is dropped, not queued.
         /// </summary>
         private void HandleImageChange(BitmapSource imageSource)
         {
-            if (!_isAnimating)
+            if (!_isAnimating && imageSource != null)
             {
                 // Freezing makes the bitmap read-only so it can be used from any thread, including
-                // rendering.
-                imageSource.Freeze();
+                // rendering; a bitmap that can't be frozen is shown as it is.
+                if (imageSource.CanFreeze)
+                    imageSource.Freeze();
 
                 // pop first frame
                 PictureFrame frame = _frames.Dequeue();

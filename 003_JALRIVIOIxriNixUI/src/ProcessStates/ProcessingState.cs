@@ -130,8 +130,8 @@ namespace JALRIVIO.IxriNix.UI.ProcessStates
                 LoggerService.Current.LogDebug(string.Format("_totalDelta = [{0}]", _totalDelta));
 
                 // Truncating cast: a delta of 1,000,000 bytes gives 2,000 per frame, and 1,234
-                // bytes gives 2 (2.468 cut down).
-                _singleFrameDelta = (ulong)(_totalDelta / SavingCounterUpdateFramesCount);
+                // bytes gives 2 (2.468 cut down); at least 1, so a delta under 500 still advances.
+                _singleFrameDelta = Math.Max(1UL, (ulong)(_totalDelta / SavingCounterUpdateFramesCount));
                 LoggerService.Current.LogDebug(string.Format("_singleFrameDelta = [{0}]", _singleFrameDelta));
 
                 // The next animation starts one step above the previous target, not from the value
@@ -152,10 +152,10 @@ namespace JALRIVIO.IxriNix.UI.ProcessStates
                     // up on its next frame.
                     _renderingHandler = new EventHandler((sender, args) =>
                     {
-                        // Advances while below the target and while processing goes on. For
+                        // Advances up to the target while processing goes on. For
                         // example, a previous total of 0 and a target of 1,000,000 give steps of
-                        // 2,000 over about 500 frames.
-                        if (_currentProgress < _currentSpaceSaved && _photoManager.IsProcessing)
+                        // 2,000 over 500 frames, the last one drawing 1,000,000.
+                        if (_currentProgress <= _currentSpaceSaved && _photoManager.IsProcessing)
                         {
                             UpdateSavedSpace(_currentProgress);
                             _currentProgress += _singleFrameDelta;

@@ -946,7 +946,7 @@ namespace JALRIVIO.IxriNix.UI.ViewModels
             Task.Factory.StartNew(() =>
             {
                 Thread.Sleep(1000);
-                Dispatcher.CurrentDispatcher.Invoke(new Action(() =>
+                Application.Current.Dispatcher.Invoke(new Action(() =>
                 {
                     if (!_photoManager.IsProcessing && !_isProcessCompleted)
                     {
@@ -1287,10 +1287,12 @@ namespace JALRIVIO.IxriNix.UI.ViewModels
         /// </summary>
         private void OpenCheckUpdatesView(bool isMandatory)
         {
+            // A closed window can't be shown again, so each update gets a new one.
+            _chkUpdateControl = new CheckUpdatesControl();
             _chkUpdateControl.DataContext = _chkUpdateViewModel;
             _chkUpdateControl.Owner = Application.Current.MainWindow;
 
-            _chkUpdateViewModel.ButtonPressed += (ChkUpdatesButtons pressedBtn) =>
+            Action<ChkUpdatesButtons> buttonPressed = (ChkUpdatesButtons pressedBtn) =>
             {
                 if (_chkUpdateViewModel.ShouldContinue)
                 {
@@ -1321,6 +1323,7 @@ namespace JALRIVIO.IxriNix.UI.ViewModels
                     _chkUpdateControl.Close();
                 }              
             };
+            _chkUpdateViewModel.ButtonPressed += buttonPressed;
 
             // Removing before adding keeps exactly one visibility handler however many times this
             // method runs; that handler mirrors the window's visibility into IsAppDisabled.
@@ -1328,6 +1331,8 @@ namespace JALRIVIO.IxriNix.UI.ViewModels
             _chkUpdateControl.IsVisibleChanged += OnCheckUpdateControlIsVisibleChanged;
             _chkUpdateViewModel.BeginUpdate();
             _chkUpdateControl.ShowDialog();            
+            // The dialog has closed, and its button handler goes with it.
+            _chkUpdateViewModel.ButtonPressed -= buttonPressed;
         }
 
         private void OnCheckUpdateControlIsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
@@ -1416,7 +1421,7 @@ namespace JALRIVIO.IxriNix.UI.ViewModels
                 Task.Factory.StartNew(() =>
                     {
                         Thread.Sleep(1000);
-                        Dispatcher.CurrentDispatcher.Invoke(new Action(() =>
+                        Application.Current.Dispatcher.Invoke(new Action(() =>
                             {
                                 _totalSpaceSavedInCurrentOparation = result.TotalSpaceSavedInCurrentOparation;
 
@@ -1516,6 +1521,8 @@ namespace JALRIVIO.IxriNix.UI.ViewModels
                         // the whole stream during construction.
                         decoder = new JpegBitmapDecoder(CreatePreviewImageStream(imageData), BitmapCreateOptions.IgnoreColorProfile, BitmapCacheOption.OnLoad);
                         bitmapImage = decoder.Frames[0];
+                        // Frozen, so the UI thread can use the frame decoded here.
+                        bitmapImage.Freeze();
                     }
                     catch
                     {

@@ -343,8 +343,7 @@ namespace JALRIVIO.IxriNix.UI.ViewModels
                         XDocument xDoc = null;
 
                         // args.Result is read inside this try, so a failed download also surfaces
-                        // here and is logged as a parse failure. In that case no completion
-                        // callback is made.
+                        // here and is logged as a parse failure, then reported as no update.
                         try
                         {
                             xDoc = XDocument.Parse(args.Result);
@@ -352,6 +351,7 @@ namespace JALRIVIO.IxriNix.UI.ViewModels
                         catch (Exception e)
                         {
                             LoggerService.Current.LogWarning(string.Format("Failed to parse updates XML. Error: [{0}]", e));
+                            OnCheckUpdateComplited(false, null);
                         }
 
                         if (xDoc != null)
@@ -439,9 +439,13 @@ namespace JALRIVIO.IxriNix.UI.ViewModels
                     }
                     else
                     {
-                        // When ClickOnce sees no update, only an error is logged. The window stays
-                        // in its downloading layout and no completion event follows.
+                        // When ClickOnce sees no update, an error is logged and, as for a failed
+                        // check, Cancel is reported on the UI thread.
                         LoggerService.Current.LogError("No update is available. This is not matching update data!");
+                        Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+                        {
+                            ButtonPressed(ChkUpdatesButtons.Cancel);
+                        }));
                     }
                 }
                 catch (Exception e)

@@ -104,7 +104,7 @@ namespace JALRIVIO.IxriNix.UI.ViewModels
         private ulong _totalSpaceSavedInCurrentOparation;
         private BitmapSource _resultImage;
         private WarningProcessor _warningProcessor;
-        private CheckUpdatesControl _chkUpdateControl = new CheckUpdatesControl();
+        private CheckUpdatesControl _chkUpdateControl;
         private CheckUpdatesViewModel _chkUpdateViewModel = new CheckUpdatesViewModel();
 
         /// <summary>

@@ -34,8 +34,6 @@ using System.Windows.Media;
 using System.Xml.Linq;
 using JALRIVIO.IxriNix.UI.Utils;
 using System.Threading;
-using JALRIVIO.IxriNix.Common;
-using JALRIVIO.IxriNix.Common.Entities;
 
 
 namespace JALRIVIO.IxriNix.UI.ViewModels
@@ -76,10 +74,9 @@ namespace JALRIVIO.IxriNix.UI.ViewModels
         private IWarningViewModel _warningViewModel;
 
         /// <summary>
-        /// Backing field of IsAppDisabled; true means input and drops are blocked, despite the
-        /// field's name.
+        /// Backing field of IsAppDisabled; true means input and drops are blocked.
         /// </summary>
-        private bool _appIsActive;
+        private bool _isAppDisabled;
         #endregion
         // AboutControl for showing ones about the dialog and destroying it from memory 
         private AboutControl _aboutControl;
@@ -511,12 +508,12 @@ namespace JALRIVIO.IxriNix.UI.ViewModels
         {
             get
             {
-                return _appIsActive;
+                return _isAppDisabled;
             }
             set
             {
                 Application.Current.MainWindow.AllowDrop = !value;
-                _appIsActive = value;
+                _isAppDisabled = value;
                 OnPropertyChanged("IsAppDisabled");
             }
         }
@@ -734,7 +731,7 @@ namespace JALRIVIO.IxriNix.UI.ViewModels
         /// </summary>
         internal void ShowTipDialog(Action doneCallback)
         {
-            var isAppActive = IsAppDisabled;
+            var wasAppDisabled = IsAppDisabled;
             IsAppDisabled = true;
             var tipType = IsActivated ? Warning.GeneralTip : Warning.GeneralTrialTip;
             var warningViewModel = _warningProcessor.BuildWarningViewModel(tipType);
@@ -758,7 +755,7 @@ namespace JALRIVIO.IxriNix.UI.ViewModels
                     {
                         ShowHelpTips();
                     }
-                    IsAppDisabled = isAppActive;
+                    IsAppDisabled = wasAppDisabled;
                     if (doneCallback != null)
                     {
                         doneCallback();
@@ -768,7 +765,7 @@ namespace JALRIVIO.IxriNix.UI.ViewModels
             }
             else
             {
-                IsAppDisabled = isAppActive;
+                IsAppDisabled = wasAppDisabled;
                 if (doneCallback != null)
                 {
                     doneCallback();
@@ -1095,7 +1092,7 @@ namespace JALRIVIO.IxriNix.UI.ViewModels
 
             if (_totalSpaceSavedInCurrentOparation > 0)
             {
-                double MBReduced = (double)(1.0 * _totalSpaceSavedInCurrentOparation / (1000 * 1000));
+                double MBReduced = 1.0 * _totalSpaceSavedInCurrentOparation / (1000 * 1000);
 
                 navigationUrl = string.Format("client={0}&version={1}&reduction={2}&multipier={3}", assemblyName.Name, VersionProvider.CurrentVersion.ToString(), MBReduced, _baseRatioState.ReducedNum);
             }
@@ -1103,11 +1100,8 @@ namespace JALRIVIO.IxriNix.UI.ViewModels
             {
                 navigationUrl = string.Format("client={0}&version={1}", assemblyName.Name, VersionProvider.CurrentVersion.ToString());
             }
-            
-            string totalUrl = baseUrl + navigationUrl;
-            
 
-            return totalUrl;
+            return baseUrl + navigationUrl;
         }
 
         /// <summary>
@@ -1221,22 +1215,21 @@ namespace JALRIVIO.IxriNix.UI.ViewModels
                 if (isSucceed)
                 {
                     // The update prompt is not shown mid-run; instead a one-shot handler waits for
-                    // the next ProcessingCompleted and asks then. This local handler is separate
-                    // from the _renderingHandler field.
+                    // the next ProcessingCompleted and asks then.
                     if(!_photoManager.IsPreflighting && !_photoManager.IsProcessing)
                     {
                         AskUserAboutUpdate(updatesXML);
                     }
                     else
                     {
-                        Action<ProcessResult> _renderingHandler = null;
+                        Action<ProcessResult> askAfterRun = null;
 
-                        _renderingHandler = (ProcessResult result) =>
+                        askAfterRun = (ProcessResult result) =>
                         {
-                            _photoManager.ProcessingCompleted -= _renderingHandler;
+                            _photoManager.ProcessingCompleted -= askAfterRun;
                             AskUserAboutUpdate(updatesXML);
                         };
-                        _photoManager.ProcessingCompleted += _renderingHandler;
+                        _photoManager.ProcessingCompleted += askAfterRun;
                         
                     }
                     
@@ -1562,14 +1555,14 @@ namespace JALRIVIO.IxriNix.UI.ViewModels
         {
             using (var originalImageStream = new MemoryStream(imageBytes))
             {
-                Bitmap resizedStream = null;
+                Bitmap resizedImage = null;
 
                 using (var imageSource = (Bitmap)Image.FromStream(originalImageStream))
                 {
                     var resizeTo = NormalizeImageSize(imageSource);
-                    resizedStream = new Bitmap((int)resizeTo.Width, (int)resizeTo.Height);
+                    resizedImage = new Bitmap((int)resizeTo.Width, (int)resizeTo.Height);
 
-                    using (var graphics = Graphics.FromImage(resizedStream))
+                    using (var graphics = Graphics.FromImage(resizedImage))
                     {
                         graphics.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
                         graphics.DrawImage(imageSource, 0, 0, (int)resizeTo.Width, (int)resizeTo.Height);
@@ -1577,9 +1570,9 @@ namespace JALRIVIO.IxriNix.UI.ViewModels
                 }
 
                 var resultStream = new MemoryStream();
-                using (resizedStream)
+                using (resizedImage)
                 {
-                    resizedStream.Save(resultStream, System.Drawing.Imaging.ImageFormat.Jpeg);
+                    resizedImage.Save(resultStream, System.Drawing.Imaging.ImageFormat.Jpeg);
                 }
 
                 resultStream.Position = 0;
@@ -1588,33 +1581,32 @@ namespace JALRIVIO.IxriNix.UI.ViewModels
         }
 
         /// <summary>
-        /// The first local holds the source width and is capped at 600, and the second holds the
-        /// height and is capped at 400, both scaled by the same ratio. Example: 800x1200 becomes
-        /// 600x900 after the first cap, then about 266.7x400 after the second. The returned Size
-        /// takes the width first.
+        /// The width is capped at 600 and the height at 400, both scaled by the same ratio.
+        /// Example: 800x1200 becomes 600x900 after the first cap, then about 266.7x400 after the
+        /// second.
         /// </summary>
         private System.Windows.Size NormalizeImageSize(Bitmap imageSource)
         {
             double maxImageHeight = 400;
             double maxImageWidth = 600;
-            double resultImageHeight = imageSource.Width;
-            double resultImageWidth = imageSource.Height;
+            double resultImageWidth = imageSource.Width;
+            double resultImageHeight = imageSource.Height;
 
-            if (resultImageHeight > maxImageWidth)
+            if (resultImageWidth > maxImageWidth)
             {
-                double ratio = maxImageWidth / resultImageHeight;
-                resultImageHeight *= ratio;
+                double ratio = maxImageWidth / resultImageWidth;
                 resultImageWidth *= ratio;
+                resultImageHeight *= ratio;
             }
 
-            if (resultImageWidth > maxImageHeight)
+            if (resultImageHeight > maxImageHeight)
             {
-                double ratio = maxImageHeight / resultImageWidth;
-                resultImageHeight *= ratio;
+                double ratio = maxImageHeight / resultImageHeight;
                 resultImageWidth *= ratio;
+                resultImageHeight *= ratio;
             }
 
-            return new System.Windows.Size(resultImageHeight, resultImageWidth);
+            return new System.Windows.Size(resultImageWidth, resultImageHeight);
         }
 
         public double ProcessingProgress

@@ -29,7 +29,7 @@ namespace JALRIVIO.IxriNix.UI.Views
     /// <summary>
     /// MainWindow
     /// </summary>
-    public partial class MainWindow : Window, System.Windows.Markup.IComponentConnector
+    public partial class MainWindow : Window
     {
         public MainWindow()
         {
@@ -182,8 +182,8 @@ namespace JALRIVIO.IxriNix.UI.Views
             // Every close request is cancelled, so the window itself is never closed by this path;
             // BeforeExitApplication in the view model decides how the app exits.
             e.Cancel = true;
-            var window = (MainWindowViewModel)DataContext;
-            window.BeforeExitApplication();
+            var vm = (MainWindowViewModel)DataContext;
+            vm.BeforeExitApplication();
         }
 
     }

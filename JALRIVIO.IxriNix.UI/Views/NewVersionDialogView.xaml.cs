@@ -1,5 +1,5 @@
 /*
- * Code-behind for the new-version dialog; it only loads the XAML, whose grid is empty.
+ * Code-behind for the new-version dialog; it only loads the XAML.
  */
 using System.Windows;
 using System.Windows.Controls;

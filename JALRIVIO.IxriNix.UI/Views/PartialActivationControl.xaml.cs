@@ -22,7 +22,7 @@ namespace JALRIVIO.IxriNix.UI.Views
     /// <summary>
     /// PartialActivationControl
     /// </summary>
-    public partial class PartialActivationControl : Window, System.Windows.Markup.IComponentConnector
+    public partial class PartialActivationControl : Window
     {
         private ActivationViewModel _vm;
         /// <summary>
@@ -34,7 +34,7 @@ namespace JALRIVIO.IxriNix.UI.Views
             InitializeComponent();
             _vm = vm;
             DataContext = vm;
-            Loaded += ActivationControl_Loaded;
+            Loaded += PartialActivationControl_Loaded;
 
             this.Closed += PartialActivationControl_Closed;
             _vm.ActiveBlockChanged += OnActiveBlockChanged;
@@ -94,7 +94,7 @@ namespace JALRIVIO.IxriNix.UI.Views
         /// <summary>
         /// Typing starts in the first block.
         /// </summary>
-        void ActivationControl_Loaded(object sender, RoutedEventArgs e)
+        void PartialActivationControl_Loaded(object sender, RoutedEventArgs e)
         {
             Keyboard.Focus(ActivationInputP1);
             System.Windows.Application.Current.MainWindow.AllowDrop = false;

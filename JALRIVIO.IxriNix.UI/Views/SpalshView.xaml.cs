@@ -13,7 +13,7 @@ namespace JALRIVIO.IxriNix.UI.Views
     /// <summary>
     /// SpalshView
     /// </summary>
-    public partial class SpalshView : Window, System.Windows.Markup.IComponentConnector
+    public partial class SpalshView : Window
     {
         public SpalshView()
         {

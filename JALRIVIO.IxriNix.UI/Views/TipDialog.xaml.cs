@@ -13,7 +13,7 @@ namespace JALRIVIO.IxriNix.UI.Views
     /// <summary>
     /// TipDialog
     /// </summary>
-    public partial class TipDialog : Window, System.Windows.Markup.IComponentConnector
+    public partial class TipDialog : Window
     {
         public TipDialog()
         {

@@ -13,7 +13,7 @@ namespace JALRIVIO.IxriNix.UI.Views
     /// <summary>
     /// WarningControl
     /// </summary>
-    public partial class WarningControl : System.Windows.Controls.UserControl, System.Windows.Markup.IComponentConnector
+    public partial class WarningControl : System.Windows.Controls.UserControl
     {
         public WarningControl()
         {

@@ -9,7 +9,6 @@ using JALRIVIO.IxriNix.Common;
 using JALRIVIO.IxriNix.Common.Utils;
 using JALRIVIO.IxriNix.BL;
 using IPhotoManager = JALRIVIO.IxriNix.Common.IPhotoManager;
-using JALRIVIO.IxriNix.Common;
 using JALRIVIO.IxriNix.Common.Entities;
 using JALRIVIO.IxriNix.UI.Utils;
 using System;

@@ -96,9 +96,6 @@ namespace JALRIVIO.IxriNix.UI.Controls
         Byte[] pixels = new byte[4];
         int stride = (bitmap.PixelWidth * bitmap.Format.BitsPerPixel + 7) / 8;
         bitmap.CopyPixels(new Int32Rect((int)clickLocation.X, (int)(clickLocation.Y), 1, 1), pixels, stride, 0);
-        Byte red = pixels[0];
-        Byte green = pixels[1];
-        Byte blue = pixels[2];
         Byte alpha = pixels[3];
         return (alpha != 0);
       }

@@ -32,9 +32,7 @@ namespace JALRIVIO.IxriNix.UI.ProcessStates
 
             // The custom format "000" pads to three digits, so zero shows as "000".
             SavedSpacesIntegerPartDisplay = _savedSpacesIntegerPart.ToString("000");
-            // The format item {000} parses as argument index 0, so with a zero argument this
-            // yields "." followed by "000".
-            SavedSpacesFractionPartDisplay = string.Format(".{000}", _savedSpacesIntegerPart.ToString("000"));
+            SavedSpacesFractionPartDisplay = string.Format(".{0}", _savedSpacesFractionPart.ToString("000"));
 
             ButtonContent = "CHOOSE";
             IsEnableState = false;

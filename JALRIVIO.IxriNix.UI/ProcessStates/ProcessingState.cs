@@ -7,7 +7,6 @@
  * and unit for the bound strings. Reset returns the display to zero MB and clears the baseline.
  */
 using JALRIVIO.IxriNix.Common;
-using JALRIVIO.IxriNix.Common;
 using JALRIVIO.IxriNix.UI.Controls.RollingCounter;
 using JALRIVIO.IxriNix.UI.Utils;
 using System;

@@ -1,6 +1,6 @@
 /*
- * Code-behind for a user control whose markup holds only an empty named grid; construction just
- * loads that markup.
+ * Code-behind for the user control that shows the trial's photos left today; construction just
+ * loads its markup.
  */
 using System.Windows;
 using System.Windows.Controls;

@@ -103,9 +103,9 @@ namespace JALRIVIO.IxriNix.UI.ViewModels
             set
             {
                 _isActivationComplited = value;
-                IsControlsEnabled = _isActivationComplited ? true : false;
+                IsControlsEnabled = _isActivationComplited;
                 IsRollingIconVisible = !IsControlsEnabled;
-                IsActivationButtonEnable = _isActivationComplited ? true : false;
+                IsActivationButtonEnable = _isActivationComplited;
                 ActivationButtonContent = _isActivationComplited ? "Continue" : "Activating...";
                 OnPropertyChanged("IsActivationComplited");
             }

@@ -48,7 +48,7 @@ namespace JALRIVIO.IxriNix.UI.ViewModels
         /// Deployment whose update events are attached in BeginUpdate. It is kept so the same
         /// handlers can be detached on completion or cancel.
         /// </summary>
-        ApplicationDeployment ad;
+        ApplicationDeployment _deployment;
 
         #endregion
 
@@ -364,11 +364,11 @@ namespace JALRIVIO.IxriNix.UI.ViewModels
                             {
                                 // Calls the delegate directly, passing the parsed document only
                                 // when an update exists.
-                                CheckUpdateComplited((true), xDoc);
+                                CheckUpdateComplited(true, xDoc);
                             }
                             else
                             {
-                                CheckUpdateComplited((false), null);
+                                CheckUpdateComplited(false, null);
                             }
                         }
                     };
@@ -403,9 +403,9 @@ namespace JALRIVIO.IxriNix.UI.ViewModels
         {
             Title = "Downloading Update...";
 
-            ad = ApplicationDeployment.CurrentDeployment;
-            ad.UpdateCompleted += OnUpdateCompleted;
-            ad.UpdateProgressChanged += OnUpdateProgressChanged;
+            _deployment = ApplicationDeployment.CurrentDeployment;
+            _deployment.UpdateCompleted += OnUpdateCompleted;
+            _deployment.UpdateProgressChanged += OnUpdateProgressChanged;
 
             IsUpdating = true;
 
@@ -434,7 +434,7 @@ namespace JALRIVIO.IxriNix.UI.ViewModels
                             ProgressBarMaxtVal = info.UpdateSizeBytes;
                             ProgressBarCurrentVal = 0;
 
-                            ad.UpdateAsync();
+                            _deployment.UpdateAsync();
                         }));
                     }
                     else
@@ -483,8 +483,8 @@ namespace JALRIVIO.IxriNix.UI.ViewModels
         /// </summary>
         void OnUpdateCompleted(object sender, AsyncCompletedEventArgs e)
         {
-            ad.UpdateCompleted -= OnUpdateCompleted;
-            ad.UpdateProgressChanged -= OnUpdateProgressChanged;
+            _deployment.UpdateCompleted -= OnUpdateCompleted;
+            _deployment.UpdateProgressChanged -= OnUpdateProgressChanged;
 
             IsUpdating = false;
 
@@ -515,9 +515,9 @@ namespace JALRIVIO.IxriNix.UI.ViewModels
             // Handlers are detached right after requesting cancellation, so OnUpdateCompleted does
             // not run for this cancel and no UpdateComplited is raised. The window closes through
             // ButtonPressed instead.
-            ad.UpdateAsyncCancel();
-            ad.UpdateCompleted -= OnUpdateCompleted;
-            ad.UpdateProgressChanged -= OnUpdateProgressChanged;
+            _deployment.UpdateAsyncCancel();
+            _deployment.UpdateCompleted -= OnUpdateCompleted;
+            _deployment.UpdateProgressChanged -= OnUpdateProgressChanged;
 
             OnButtonPressed(false, ChkUpdatesButtons.Cancel);
         }

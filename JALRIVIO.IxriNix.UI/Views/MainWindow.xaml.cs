@@ -10,7 +10,6 @@
 namespace JALRIVIO.IxriNix.UI.Views
 {
     using System;
-    using System.CodeDom.Compiler;
     using System.ComponentModel;
     using System.Windows;
     using System.Windows.Controls;

@@ -9,7 +9,6 @@
 namespace JALRIVIO.IxriNix.UI.Views
 {
     using System;
-    using System.CodeDom.Compiler;
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Markup;

@@ -4,7 +4,6 @@
  */
 namespace JALRIVIO.IxriNix.UI.Views
 {
-    using System.CodeDom.Compiler;
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Markup;
